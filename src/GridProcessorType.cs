@@ -1,0 +1,14 @@
+namespace Tallabex.Grid
+{
+    /// <summary>
+    /// The phase in which a processor runs over the rows.
+    /// </summary>
+    public enum GridProcessorType
+    {
+        Pre,
+
+        Post,
+
+        Materialize
+    }
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Serialization;
+
+namespace Tallabex.Grid;
+
+public class GridRows<T> : IGridRowsOf<T>, IGridRows<T>, IEnumerable<IGridRow<T>>, IEnumerable
+{
+  [JsonIgnore]
+  public IGrid<T> Grid { get; set; }
+
+  public Func<T, object> Attributes { get; set; }
+
+  public HashSet<Func<T, int, IJsonGrid>> RowGrids { get; set; }
+
+  private List<IGridRow<T>> Cache { get; set; }
+
+  /// <summary>
+  /// Enumerating here builds the row cache if it does not exist yet.
+  /// </summary>
+  public bool HasGrids => this.Any<IGridRow<T>>((Func<IGridRow<T>, bool>) (a =>
+  {
+    int? count = a.Grids?.Count;
+    int num = 0;
+    return count.GetValueOrDefault() > num & count.HasValue;
+  }));
+
+  public GridRows(IGrid<T> grid)
+  {
+    this.Grid = grid;
+    this.RowGrids = new HashSet<Func<T, int, IJsonGrid>>();
+  }
+
+  public virtual IEnumerator<IGridRow<T>> GetEnumerator()
+  {
+    // Rows are built only once; later enumerations reuse the cache.
+    if (this.Cache == null)
+    {
+      IQueryable<T> source = this.Grid.Source;
+      // Pre and Post processors run only in Enumerable mode, all Pre ones first.
+      if (this.Grid.Mode == GridMode.Enumerable)
+      {
+        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Pre)))
+          source = processor.Process(source);
+        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Post)))
+          source = processor.Process(source);
+      }
+      // The query runs once here; Materialize processors then work on the in-memory array.
+      T[] array = source.ToArray<T>();
+      foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Materialize)))
+        array = processor.Process(((IEnumerable<T>) array).AsQueryable<T>()).ToArray<T>();
+      // The index is the position after all processors, so fallback keys follow it.
+      this.Cache = array.Select<T, IGridRow<T>>((Func<T, int, IGridRow<T>>) ((model, index) => (IGridRow<T>) new GridRow<T>(model, index, this.Grid)
+      {
+        Grids = new HashSet<IJsonGrid>(this.CreateRowGrids(model, index)),
+        Attributes = new GridAttributes(this.Attributes?.Invoke(model))
+      })).ToList<IGridRow<T>>();
+      // Totals are built only when the rows are first built.
+      foreach (IGridTotalColumnsOf<T> columnsOf in this.Grid.HeaderColumns.Cast<IGridTotalColumnsOf<T>>())
+        columnsOf.Build();
+      foreach (IGridTotalColumnsOf<T> columnsOf in this.Grid.FooterColumns.Cast<IGridTotalColumnsOf<T>>())
+        columnsOf.Build();
+    }
+    return (IEnumerator<IGridRow<T>>) this.Cache.GetEnumerator();
+  }
+
+  public bool Remove(T item)
+  {
+    // Called only to fill the cache; the enumerator is discarded.
+    this.GetEnumerator();
+    IGridRow<T> gridRow = this.Cache?.FirstOrDefault<IGridRow<T>>((Func<IGridRow<T>, bool>) (f => f.Model.Equals((object) item)));
+    // Only the first matching row is removed.
+    return gridRow != null && this.Cache.Remove(gridRow);
+  }
+
+  public List<IGridRow<T>> AsList()
+  {
+    this.GetEnumerator();
+    // This is the cache itself, so changes to it show in later enumerations.
+    return this.Cache;
+  }
+
+  IEnumerator IEnumerable.GetEnumerator() => (IEnumerator) this.GetEnumerator();
+
+  private IEnumerable<IJsonGrid> CreateRowGrids(T model, int index)
+  {
+    foreach (Func<T, int, IJsonGrid> rowGrid in this.Grid.Rows.RowGrids)
+    {
+      IJsonGrid grid = rowGrid(model, index);
+      // Factories returning null add no grid for that row.
+      if (grid != null)
+        yield return grid;
+    }
+  }
+}

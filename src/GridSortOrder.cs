@@ -1,0 +1,11 @@
+namespace Tallabex.Grid;
+
+/// <summary>
+/// Sort direction. Asc is 0.
+/// </summary>
+public enum GridSortOrder
+{
+    Asc,
+
+    Desc
+}

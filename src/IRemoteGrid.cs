@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Tallabex.Grid;
+
+/// <summary>
+/// Remote grid exposes only the fetched page of rows plus its pager, not a queryable source.
+/// </summary>
+public interface IRemoteGrid<T> : IRemoteGrid
+{
+    string Name { get; }
+    RemotePager Pager { get; }
+    List<T> Rows { get; }
+}
