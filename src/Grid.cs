@@ -43,6 +43,7 @@ namespace Tallabex.Grid
             Columns = new GridColumns<T>(this);
             Rows = new GridRows<T>(this);
             Sort = new GridSort<T>(this);
+            Processors.Add(Sort);
             // Header and footer totals start as separate empty lists, so changing one does not
             // affect the other.
             HeaderColumns = new GridTotalListColumns<T>();

@@ -11,7 +11,11 @@ namespace Tallabex.Grid
 
         public GridAttributes(object attributes)
         {
-
+            // Each public property becomes an entry; a null object gives none.
+            foreach (var property in attributes?.GetType().GetProperties() ?? [])
+            {
+                this[property.Name] = property.GetValue(attributes, null);
+            }
         }
 
         public object GetOrDefault(string key)

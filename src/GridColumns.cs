@@ -29,7 +29,7 @@ namespace Tallabex.Grid
         public virtual IGridColumn<T, object> Add()
         {
             // A column bound to no model property: every row shows an empty string.
-            return Add(_ => "");
+            return Add<object>(_ => "");
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Tallabex.Grid
         public virtual IGridColumn<T, object> Insert(int index)
         {
             // Same empty-text column as Add(), placed at the given position.
-            return Insert(index, _ => "");
+            return Insert<object>(index, _ => "");
         }
 
         /// <summary>

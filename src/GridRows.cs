@@ -39,8 +39,8 @@ public class GridRows<T> : IGridRowsOf<T>, IGridRows<T>, IEnumerable<IGridRow<T>
     if (this.Cache == null)
     {
       IQueryable<T> source = this.Grid.Source;
-      // Pre and Post processors run only in Enumerable mode, all Pre ones first.
-      if (this.Grid.Mode == GridMode.Enumerable)
+      // Pre and Post processors run only in Automatic mode, all Pre ones first.
+      if (this.Grid.Mode == GridProcessingMode.Automatic)
       {
         foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Pre)))
           source = processor.Process(source);

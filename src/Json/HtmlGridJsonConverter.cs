@@ -290,9 +290,9 @@ namespace Tallabex.Grid.Json
                 }
                 else
                 {
-                    // Every other property is kept as a cell under its JSON name, typed as the
-                    // serializer maps an object.
-                    row[propertyName] = JsonSerializer.Deserialize<object?>(ref reader, options);
+                    // Every other property is kept as a cell under its JSON name, as a plain .NET
+                    // value that HandleValue writes back.
+                    row[propertyName] = DictionaryStringObjectJsonConverter.ExtractValue(ref reader, options);
                 }
             }
             return row;
@@ -659,12 +659,12 @@ namespace Tallabex.Grid.Json
                 HandleValue(writer, GetPropertyKey(nameof(column.Format), options), column.Format, options);
                 HandleValue(writer, GetPropertyKey(nameof(column.StartColumnIndex), options), column.StartColumnIndex, options);
                 HandleValue(writer, GetPropertyKey(nameof(column.EndColumnIndex), options), column.EndColumnIndex, options);
-                HandleValue(writer, GetPropertyKey(nameof(column.Footer), options), column.ColumnFooterValue(), options);
-                HandleValue(writer, GetPropertyKey(nameof(column.Header), options), column.ColumnHeaderValue(), options);
+                HandleValue(writer, GetPropertyKey("Footer", options), column.ColumnFooterValue(), options);
+                HandleValue(writer, GetPropertyKey("Header", options), column.ColumnHeaderValue(), options);
                 HandleValue(writer, GetPropertyKey(nameof(column.Attributes), options), column.AsAttributes(), options);
                 // Info carries the raw Attributes dictionary, while Attributes carries
                 // AsAttributes(). ReadColumn merges both back into Attributes.
-                HandleValue(writer, GetPropertyKey(nameof(column.Info), options), column.Attributes, options);
+                HandleValue(writer, GetPropertyKey("Info", options), column.Attributes, options);
                 HandleValue(writer, GetPropertyKey(nameof(column.CssClasses), options), column.CssClasses.Build(), options);
                 HandleValue(writer, GetPropertyKey(nameof(column.HtmlStyles), options), column.HtmlStyles.Build(), options);
 
@@ -681,10 +681,10 @@ namespace Tallabex.Grid.Json
             writer.WritePropertyName(GetPropertyKey(nameof(html.Grid.Pager), options));
             JsonSerializer.Serialize(writer, html.Grid.Pager, options);
 
-            writer.WritePropertyName(GetPropertyKey(nameof(html.Grid.Sort), options));
+            writer.WritePropertyName(GetPropertyKey("Sort", options));
             // Sort is read through reflection on the runtime type. If that type has no Sort
             // property, null is written.
-            JsonSerializer.Serialize(writer, html.Grid.GetType().GetProperty(nameof(html.Grid.Sort))?.GetValue(html.Grid), options);
+            JsonSerializer.Serialize(writer, html.Grid.GetType().GetProperty("Sort")?.GetValue(html.Grid), options);
 
             writer.WriteEndObject();
         }
@@ -705,7 +705,7 @@ namespace Tallabex.Grid.Json
                 {
                     writer.WriteStartObject();
 
-                    HandleValue(writer, GetPropertyKey(nameof(column.Title), options), column.ColumnValue(), options);
+                    HandleValue(writer, GetPropertyKey("Title", options), column.ColumnValue(), options);
                     HandleValue(writer, GetPropertyKey(nameof(column.StartColumnIndex), options), column.StartColumnIndex, options);
                     HandleValue(writer, GetPropertyKey(nameof(column.EndColumnIndex), options), column.EndColumnIndex, options);
 
