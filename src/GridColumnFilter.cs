@@ -70,7 +70,7 @@ namespace Tallabex.Grid
         {
             // An object-valued column, as the JSON readers make, reads no model value: its rows
             // were filtered before they were written, so it is never filtered again.
-            if (IsEnabled != true || Column.Expression is null || typeof(TValue) == typeof(object))
+            if (IsEnabled != true || typeof(TValue) == typeof(object))
             {
                 return items;
             }
@@ -84,7 +84,7 @@ namespace Tallabex.Grid
 
             return body == null
                 ? items
-                : items.Where(Expression.Lambda<Func<T, bool>>(body, Column.Expression.Parameters));
+                : items.Where(Expression.Lambda<Func<T, bool>>(body, Column.Expression!.Parameters));
         }
 
         private Expression? Condition(IGridFilter? filter)

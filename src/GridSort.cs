@@ -16,8 +16,9 @@ namespace Tallabex.Grid
         {
             get
             {
-                var index = Definitions().FindIndex(definition => definition.Column == column);
-                return index < 0 ? null : (index, Definitions()[index].Order);
+                var definitions = Definitions();
+                var index = definitions.FindIndex(definition => definition.Column == column);
+                return index < 0 ? null : (index, definitions[index].Order);
             }
         }
 
