@@ -12,7 +12,7 @@ public static class GridColumnExtensions
         this IGridColumnsOf<T> columns, Expression<Func<T, TProperty>> expression)
     {
         return columns.Add(expression)
-            .Encoded(false)
+            .Encoded(true)
             .Centered()
             .Titled(GetPropertyTitle(expression))
             .WithPropertyTypeOf<T, TProperty>();

@@ -13,7 +13,7 @@ namespace Tallabex.Grid
         public int TotalRows { get; set; }
         public int CurrentPage { get; set; }
         public int RowsPerPage { get; set; }
-        public int FirstDisplayPage { get; }
+        public int FirstDisplayPage { get; set; }
         public int PagesToDisplay { get; set; }
         public bool ShowPageSizes { get; set; }
         public Dictionary<int, string> PageSizes { get; set; }

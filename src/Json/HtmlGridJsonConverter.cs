@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -26,8 +27,8 @@ namespace Tallabex.Grid.Json
             Type typeToConvert,
             JsonSerializerOptions options)
         {
-            // Any failure while reading is written to the console and swallowed, so malformed
-            // input never throws to the caller.
+            // Any failure while reading is written to the console and thrown on to the caller, so
+            // malformed input never passes as an empty grid.
             try
             {
                 return ReadGrid(ref reader, options);
@@ -35,9 +36,8 @@ namespace Tallabex.Grid.Json
             catch (Exception ex)
             {
                 Console.WriteLine("Grid:Read: " + ex.Message);
+                throw;
             }
-            // On failure the caller gets an empty grid with no rows or columns instead of null.
-            return new JsonGrid<Dictionary<string, object?>>(new Grid<Dictionary<string, object?>>(new List<Dictionary<string, object?>>()));
         }
 
         private IJsonGrid? ReadGrid(ref Utf8JsonReader reader, JsonSerializerOptions options)
@@ -185,7 +185,7 @@ namespace Tallabex.Grid.Json
                 {
                     case "rowsperpage":
                         // Pager numbers must be JSON integers, and GetInt32 throws on null. That
-                        // throw ends up in the catch in Read.
+                        // throw reaches the caller through Read.
                         builder.RowsPerPage = reader.GetInt32();
                         break;
                     case "totalrows":
@@ -212,6 +212,9 @@ namespace Tallabex.Grid.Json
                             d => Convert.ToInt32(d.Key),
                             d => d.Value.ToString()!
                           );
+                        break;
+                    default:
+                        SkipMissing(ref reader);
                         break;
                 }
             }
@@ -347,9 +350,10 @@ namespace Tallabex.Grid.Json
                     case "name":
                         var name = reader.GetString()!;
                         // The column renders the row cell that has the same key as its name.
-                        // Because rows ignore case, the lookup ignores case too.
+                        // Because rows ignore case, the lookup ignores case too. An encoded cell
+                        // was written encoded, so it is decoded here and ValueFor encodes it once.
                         column
-                            .RenderedAs(c => c[name])
+                            .RenderedAs(c => column.IsEncoded && c[name] is string text ? WebUtility.HtmlDecode(text) : c[name])
                             .Named(name);
                         break;
                     case "title":
@@ -424,6 +428,9 @@ namespace Tallabex.Grid.Json
                             column.HtmlStyles.Add(htmlStyles);
                         }
                         break;
+                    default:
+                        SkipMissing(ref reader);
+                        break;
                 }
             }
         }
@@ -455,6 +462,9 @@ namespace Tallabex.Grid.Json
                         // FirstOrder is written as its number by HandleValue and read back the
                         // same way.
                         column.Sort.FirstOrder = (GridSortOrder)reader.GetInt32();
+                        break;
+                    default:
+                        SkipMissing(ref reader);
                         break;
                 }
             }
@@ -521,6 +531,9 @@ namespace Tallabex.Grid.Json
                         // A null options list becomes an empty list.
                         column.Filter.Options = JsonSerializer.Deserialize<List<SelectListItem>>(ref reader, options) ?? new List<SelectListItem>();
                         break;
+                    default:
+                        SkipMissing(ref reader);
+                        break;
                 }
             }
         }
@@ -554,6 +567,9 @@ namespace Tallabex.Grid.Json
                     case "values":
                         // Values must be a JSON string array. They become one StringValues entry.
                         column.Values = new StringValues(JsonSerializer.Deserialize<string[]>(ref reader, options));
+                        break;
+                    default:
+                        SkipMissing(ref reader);
                         break;
                 }
             }

@@ -61,8 +61,8 @@ namespace Tallabex.Grid.Json
         Type typeToConvert, 
         JsonSerializerOptions options)
       {
-        // Any exception while reading is written to the console and swallowed, so callers get an
-        // empty grid instead of an error. The reader is left wherever the failure happened.
+        // Any exception while reading is written to the console and thrown on to the caller, so
+        // malformed input never passes as an empty grid.
         try
         {
           return ReadGrid(ref reader, options);
@@ -70,9 +70,8 @@ namespace Tallabex.Grid.Json
         catch(Exception ex)
         {
           Console.WriteLine("Grid:Read" + ex.ToString());
+          throw;
         }
-
-        return new JsonGrid<T>(new Grid<T>(Enumerable.Empty<T>()));
       }
 
       private IJsonGrid<T> ReadGrid(
@@ -259,6 +258,10 @@ namespace Tallabex.Grid.Json
               // example "25" becomes 25. A null or non-object value throws.
               builder.PageSizes = sizes!.ToDictionary(d => Convert.ToInt32(d.Key), d=> d.Value!.ToString()!);
               break;
+
+            default:
+              SkipMissing(ref reader);
+              break;
           }
         }
       }
@@ -417,6 +420,10 @@ namespace Tallabex.Grid.Json
 
             case "firstorder":
               column.Sort!.FirstOrder = (GridSortOrder)reader.GetInt32();
+              break;
+
+            default:
+              SkipMissing(ref reader);
               break;
           }
         }

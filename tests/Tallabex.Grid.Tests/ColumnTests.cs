@@ -8,7 +8,9 @@ public class ColumnTests
     public void Columns_give_each_row_its_values_css_and_style()
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        var grid = People.Grid(source: People.All().Take(3)).Grid;
+        var people = People.All().Take(3).ToList();
+        people[2].Name = "Dan & Co";
+        var grid = People.Grid(source: people).Grid;
         var name = grid.Columns.AddProperty(p => p.Name).UsingFooter(g => g.Source.Count());
         var amount = grid.Columns.AddNumberProperty(p => p.Amount);
         var ratio = grid.Columns.AddNumberProperty(p => p.Ratio);
@@ -26,7 +28,7 @@ public class ColumnTests
 
         var rows = grid.Rows.ToList();
 
-        Assert.Equal(new object?[] { "Anna", "Bob", "Dan" }, rows.Select(name.ValueFor));
+        Assert.Equal(new object?[] { "Anna", "Bob", "Dan &amp; Co" }, rows.Select(name.ValueFor));
         Assert.Equal(3, name.ColumnFooterValue());
         Assert.True(name.HasFooter);
         Assert.False(name.HasHeader);

@@ -5,9 +5,9 @@ namespace Tallabex.Grid.Tests;
 
 public class JsonTests
 {
-    private static JsonGrid<Person> Written(string query = "")
+    private static JsonGrid<Person> Written(string query = "", IEnumerable<Person>? source = null)
     {
-        var grid = People.Grid(query, People.All().Take(3));
+        var grid = People.Grid(query, source ?? People.All().Take(3));
         grid.Grid.RowKey = "Name";
         grid.Grid.Columns.AddProperty(p => p.Name).Filterable(true).Sortable(true).Css((p, i) => p.Age > 30 ? "old" : "");
         grid.Grid.Columns.AddProperty(p => p.Age).Filterable(true).Sortable(true).UsingFooter(g => g.Source.Sum(p => p.Age));
@@ -60,7 +60,9 @@ public class JsonTests
     [Fact]
     public void A_written_grid_reads_back_into_dictionary_rows_and_writes_the_same_rows()
     {
-        var json = JsonSerializer.Serialize(Written("Name-contains=n&rows=5"));
+        var people = People.All().Take(3).ToList();
+        people[0].Name = "Anna & Jo";
+        var json = JsonSerializer.Serialize(Written("Name-contains=n&rows=5", people));
 
         var read = JsonSerializer.Deserialize<IJsonGrid>(json)!;
         var grid = read.Grid;
@@ -68,8 +70,8 @@ public class JsonTests
         Assert.Equal("Name", grid.RowKey);
         Assert.Equal("n", grid.Query!["name-CONTAINS"]);
         Assert.Equal(new[] { "Name", "Age", "Active", "Color" }, grid.Columns.Select(c => c.Name));
-        Assert.Equal(new[] { "Anna", "Dan" }, grid.Rows.Select(r => r.Key));
-        Assert.Equal(new object?[] { "Anna", 20L, true, 0L }, grid.Columns.Select(c => c.ValueFor(grid.Rows.First())));
+        Assert.Equal(new[] { "Anna & Jo", "Dan" }, grid.Rows.Select(r => r.Key));
+        Assert.Equal(new object?[] { "Anna &amp; Jo", 20L, true, 0L }, grid.Columns.Select(c => c.ValueFor(grid.Rows.First())));
         Assert.Equal(115L, grid.Columns.ElementAt(1).ColumnFooterValue());
         Assert.True(grid.Columns.First().Filter!.IsEnabled);
         Assert.Equal((5, 2, 1), (grid.Pager!.RowsPerPage, grid.Pager.TotalRows, grid.Pager.CurrentPage));
@@ -100,22 +102,41 @@ public class JsonTests
         Assert.Equal(3, read.Grid.Pager.TotalRows);
     }
 
+    private static readonly JsonSerializerOptions Typed = new() { Converters = { new HtmlGridTypedJsonConverterFactory() } };
+
     [Theory]
     [InlineData("{\"rows\": 3}")]
     [InlineData("{\"rows\": [1]}")]
     [InlineData("{\"name\": \"x\" \"y\"}")]
+    [InlineData("3")]
     public void Malformed_input_is_reported_by_the_serializer(string json)
     {
         Assert.ThrowsAny<JsonException>(() => JsonSerializer.Deserialize<IJsonGrid>(json));
+        Assert.ThrowsAny<JsonException>(() => JsonSerializer.Deserialize<IJsonGrid<Person>>(json, Typed));
     }
 
     [Fact]
     public void Unknown_properties_are_skipped()
     {
-        var read = JsonSerializer.Deserialize<IJsonGrid>("{\"extra\": {\"a\": [1, 2]}, \"other\": [], \"name\": \"g\", \"attributes\": {\"n\": 1.5, \"list\": [\"a\", null]}}")!;
+        const string json = "{\"extra\": {\"a\": [1, 2]}, \"other\": [], \"name\": \"g\", \"attributes\": {\"n\": 1.5, \"list\": [\"a\", null]}, "
+            + "\"pager\": {\"links\": [1, 2], \"rowsPerPage\": 7}, \"columns\": [{\"sort\": {\"extra\": {}, \"isEnabled\": false}, \"name\": \"Age\"}]}";
+        var read = JsonSerializer.Deserialize<IJsonGrid>(json)!;
+        var typed = JsonSerializer.Deserialize<IJsonGrid<Person>>(json, Typed)!;
 
-        Assert.Equal("g", read.Grid.Name);
+        Assert.Equal(("g", "g"), (read.Grid.Name, typed.Grid.Name));
         Assert.Equal(1.5m, read.Grid.Attributes["n"]);
         Assert.Equal(new object?[] { "a", null }, read.Grid.Attributes["list"]);
+        Assert.Equal((7, 7), (read.Grid.Pager!.RowsPerPage, typed.Grid.Pager.RowsPerPage));
+        Assert.Equal(("Age", "Age"), (read.Grid.Columns.Single().Name, typed.Grid.Columns.Single().Name));
+        Assert.Equal((false, false), (read.Grid.Columns.Single().Sort!.IsEnabled, typed.Grid.Columns.Single().Sort!.IsEnabled));
+    }
+
+    [Fact]
+    public void A_remote_page_read_from_json_keeps_its_first_display_page()
+    {
+        var remote = JsonSerializer.Deserialize<RemoteGrid<Person>>("{\"Name\": \"g\", \"Rows\": [{\"Name\": \"Anna\"}], \"Pager\": {\"CurrentPage\": 7, \"FirstDisplayPage\": 5}}")!;
+
+        Assert.Equal("Anna", remote.Rows.Single().Name);
+        Assert.Equal((7, 5), (remote.Pager.CurrentPage, remote.Pager.FirstDisplayPage));
     }
 }
