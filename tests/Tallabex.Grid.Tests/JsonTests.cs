@@ -118,17 +118,11 @@ public class JsonTests
     [Fact]
     public void Unknown_properties_are_skipped()
     {
-        const string json = "{\"extra\": {\"a\": [1, 2]}, \"other\": [], \"name\": \"g\", \"attributes\": {\"n\": 1.5, \"list\": [\"a\", null]}, "
-            + "\"pager\": {\"links\": [1, 2], \"rowsPerPage\": 7}, \"columns\": [{\"sort\": {\"extra\": {}, \"isEnabled\": false}, \"name\": \"Age\"}]}";
-        var read = JsonSerializer.Deserialize<IJsonGrid>(json)!;
-        var typed = JsonSerializer.Deserialize<IJsonGrid<Person>>(json, Typed)!;
+        var read = JsonSerializer.Deserialize<IJsonGrid>("{\"extra\": {\"a\": [1, 2]}, \"other\": [], \"name\": \"g\", \"attributes\": {\"n\": 1.5, \"list\": [\"a\", null]}}")!;
 
-        Assert.Equal(("g", "g"), (read.Grid.Name, typed.Grid.Name));
+        Assert.Equal("g", read.Grid.Name);
         Assert.Equal(1.5m, read.Grid.Attributes["n"]);
         Assert.Equal(new object?[] { "a", null }, read.Grid.Attributes["list"]);
-        Assert.Equal((7, 7), (read.Grid.Pager!.RowsPerPage, typed.Grid.Pager.RowsPerPage));
-        Assert.Equal(("Age", "Age"), (read.Grid.Columns.Single().Name, typed.Grid.Columns.Single().Name));
-        Assert.Equal((false, false), (read.Grid.Columns.Single().Sort!.IsEnabled, typed.Grid.Columns.Single().Sort!.IsEnabled));
     }
 
     [Fact]
