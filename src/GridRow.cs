@@ -30,6 +30,6 @@ public class GridRow<T> : IGridRow<T>
     this.Model = model;
     // With no RowKey column or a null value, the key becomes grid name plus index, e.g. "orders"
     // and 3 give "orders3".
-    this.Key = grid.Columns.FirstOrDefault<IGridColumn>((Func<IGridColumn, bool>) (f => f.Name == grid.RowKey))?.ColumnValueFor((object) this as IGridRow<object>)?.ToString() ?? grid.Name + index.ToString();
+    this.Key = grid.Columns.FirstOrDefault(f => f.Name == grid.RowKey)?.ColumnValueFor(this as IGridRow<object>)?.ToString() ?? grid.Name + index.ToString();
   }
 }

@@ -20,12 +20,7 @@ public class GridRows<T> : IGridRowsOf<T>, IGridRows<T>, IEnumerable<IGridRow<T>
   /// <summary>
   /// Enumerating here builds the row cache if it does not exist yet.
   /// </summary>
-  public bool HasGrids => this.Any<IGridRow<T>>((Func<IGridRow<T>, bool>) (a =>
-  {
-    int? count = a.Grids?.Count;
-    int num = 0;
-    return count.GetValueOrDefault() > num & count.HasValue;
-  }));
+  public bool HasGrids => this.Any(a => a.Grids?.Count > 0);
 
   public GridRows(IGrid<T> grid)
   {
@@ -42,35 +37,35 @@ public class GridRows<T> : IGridRowsOf<T>, IGridRows<T>, IEnumerable<IGridRow<T>
       // Pre and Post processors run only in Automatic mode, all Pre ones first.
       if (this.Grid.Mode == GridProcessingMode.Automatic)
       {
-        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Pre)))
+        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where(proc => proc.ProcessorType == GridProcessorType.Pre))
           source = processor.Process(source);
-        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Post)))
+        foreach (IGridProcessor<T> processor in this.Grid.Processors.Where(proc => proc.ProcessorType == GridProcessorType.Post))
           source = processor.Process(source);
       }
       // The query runs once here; Materialize processors then work on the in-memory array.
-      T[] array = source.ToArray<T>();
-      foreach (IGridProcessor<T> processor in this.Grid.Processors.Where<IGridProcessor<T>>((Func<IGridProcessor<T>, bool>) (proc => proc.ProcessorType == GridProcessorType.Materialize)))
-        array = processor.Process(((IEnumerable<T>) array).AsQueryable<T>()).ToArray<T>();
+      T[] array = source.ToArray();
+      foreach (IGridProcessor<T> processor in this.Grid.Processors.Where(proc => proc.ProcessorType == GridProcessorType.Materialize))
+        array = processor.Process(array.AsQueryable()).ToArray();
       // The index is the position after all processors, so fallback keys follow it.
-      this.Cache = array.Select<T, IGridRow<T>>((Func<T, int, IGridRow<T>>) ((model, index) => (IGridRow<T>) new GridRow<T>(model, index, this.Grid)
+      this.Cache = array.Select((model, index) => (IGridRow<T>) new GridRow<T>(model, index, this.Grid)
       {
         Grids = new HashSet<IJsonGrid>(this.CreateRowGrids(model, index)),
         Attributes = new GridAttributes(this.Attributes?.Invoke(model))
-      })).ToList<IGridRow<T>>();
+      }).ToList();
       // Totals are built only when the rows are first built.
       foreach (IGridTotalColumnsOf<T> columnsOf in this.Grid.HeaderColumns.Cast<IGridTotalColumnsOf<T>>())
         columnsOf.Build();
       foreach (IGridTotalColumnsOf<T> columnsOf in this.Grid.FooterColumns.Cast<IGridTotalColumnsOf<T>>())
         columnsOf.Build();
     }
-    return (IEnumerator<IGridRow<T>>) this.Cache.GetEnumerator();
+    return this.Cache.GetEnumerator();
   }
 
   public bool Remove(T item)
   {
     // Called only to fill the cache; the enumerator is discarded.
     this.GetEnumerator();
-    IGridRow<T> gridRow = this.Cache?.FirstOrDefault<IGridRow<T>>((Func<IGridRow<T>, bool>) (f => f.Model.Equals((object) item)));
+    IGridRow<T> gridRow = this.Cache?.FirstOrDefault(f => f.Model.Equals(item));
     // Only the first matching row is removed.
     return gridRow != null && this.Cache.Remove(gridRow);
   }
@@ -82,7 +77,7 @@ public class GridRows<T> : IGridRowsOf<T>, IGridRows<T>, IEnumerable<IGridRow<T>
     return this.Cache;
   }
 
-  IEnumerator IEnumerable.GetEnumerator() => (IEnumerator) this.GetEnumerator();
+  IEnumerator IEnumerable.GetEnumerator() => this.GetEnumerator();
 
   private IEnumerable<IJsonGrid> CreateRowGrids(T model, int index)
   {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Linq.Expressions;
 
 namespace Tallabex.Grid;
 
@@ -17,12 +16,12 @@ public class LocalGridPager<T> : GridPager<T>
   public override IQueryable<T> Process(IQueryable<T> items)
   {
     // TotalRows counts every item, before any ordering or paging.
-    this.TotalRows = Queryable.Count<T>(items);
+    this.TotalRows = items.Count();
     // Zero rows per page means no paging, so items pass through unordered.
     if (this.RowsPerPage == 0)
       return items;
     if (!GridQuery.IsOrdered(items))
-      items = Queryable.OrderBy<T, int>(items, (Expression<Func<T, int>>) (_ => 0));
+      items = items.OrderBy(_ => 0);
     return items;
   }
 }
