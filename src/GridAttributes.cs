@@ -21,7 +21,7 @@ namespace Tallabex.Grid
         public object GetOrDefault(string key)
         {
             // A missing key returns null rather than throwing KeyNotFoundException.
-            return TryGetValue(key, out var presult) ? presult : null;
+            return TryGetValue(key, out var value) ? value : null;
         }
     }
 

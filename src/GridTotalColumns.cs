@@ -10,12 +10,12 @@ namespace Tallabex.Grid
         [JsonIgnore]
         public IGrid<T> Grid { get; set; }
 
-        private Action<IGridTotalColumnsOf<T>> Bulder { get; set; }
+        private Action<IGridTotalColumnsOf<T>> Builder { get; set; }
 
         public GridTotalColumns(IGrid<T> grid, Action<IGridTotalColumnsOf<T>> builder)
         {
             Grid = grid;
-            Bulder = builder;
+            Builder = builder;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Tallabex.Grid
         public void Build()
         {
             // De rijen properties invullen.
-            Bulder?.Invoke(this);
+            Builder?.Invoke(this);
 
             // Indexen voor Spans
             HtmlGridExtensions.AddColumnIndexes(this.Where(w => !w.IsHidden));

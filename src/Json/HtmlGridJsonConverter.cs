@@ -206,9 +206,9 @@ namespace Tallabex.Grid.Json
                     case "pagesizes":
                         // Page sizes arrive as an object whose keys are numbers, for example
                         // {"10":"10 rows"} becomes 10 -> "10 rows".
-                        var dacc = DictionaryStringObjectJsonConverter.ExtractValue(ref reader, options) as Dictionary<string, object?>;
+                        var sizes = DictionaryStringObjectJsonConverter.ExtractValue(ref reader, options) as Dictionary<string, object?>;
                         // Keys that are not integers make Convert.ToInt32 throw.
-                        builder.PageSizes = dacc!.ToDictionary(
+                        builder.PageSizes = sizes!.ToDictionary(
                             d => Convert.ToInt32(d.Key),
                             d => d.Value.ToString()!
                           );

@@ -85,12 +85,12 @@ namespace Tallabex.Grid.Json
         // Rows are appended to this list after the grid wraps it, so the grid sees them through
         // the same list instance.
         var source = new List<T>();
-        var converter = new JsonGrid<T>(new Grid<T>(source));
+        var grid = new JsonGrid<T>(new Grid<T>(source));
 
         while(reader.Read())
         {
           if(reader.TokenType == JsonTokenType.EndObject)
-            return converter;
+            return grid;
 
           var propertyName = GetPropertyName(ref reader);
           // Moves from the property name to its value. Every case below starts on the value token.
@@ -100,37 +100,37 @@ namespace Tallabex.Grid.Json
           switch(propertyName.ToLowerInvariant())
           {
             case "id":
-              converter.Grid.Id = reader.GetString()!;
+              grid.Grid.Id = reader.GetString()!;
               break;
 
             case "name":
-              converter.Grid.Name = reader.GetString()!;
+              grid.Grid.Name = reader.GetString()!;
               break;
 
             case "rowkey":
-              converter.Grid.RowKey = reader.GetString()!;
+              grid.Grid.RowKey = reader.GetString()!;
               break;
 
             case "emptytext":
-              converter.Grid.EmptyText = reader.GetString()!;
+              grid.Grid.EmptyText = reader.GetString()!;
               break;
 
             case "filtermode":
               // A null filter mode falls back to Excel. Numbers are cast to the enum without a
               // range check.
-              converter.Grid.FilterMode = reader.TokenType == JsonTokenType.Null 
+              grid.Grid.FilterMode = reader.TokenType == JsonTokenType.Null 
                 ? GridFilterMode.Excel 
                 : (GridFilterMode)reader.GetInt32();
               break;
 
             case "url":
-              converter.Grid.Url = reader.GetString()!;
+              grid.Grid.Url = reader.GetString()!;
               break;
 
             case "query":
               // Query values are converted to strings and keys compare ignoring case. A JSON null
               // gives an empty dictionary.
-              converter.Grid.Query = reader.TokenType == JsonTokenType.Null
+              grid.Grid.Query = reader.TokenType == JsonTokenType.Null
                 ? new()
                 : DictionaryStringObjectJsonConverter.ReadAsDictionary(
                     ref reader, 
@@ -140,25 +140,25 @@ namespace Tallabex.Grid.Json
               break;
 
             case "columns":
-              ReadColumns(ref reader, converter, options);
+              ReadColumns(ref reader, grid, options);
               break;
 
             case "rows":
-              ReadRows(ref reader, converter, source, options);
+              ReadRows(ref reader, grid, source, options);
               break;
 
             case "mode":
-              converter.Grid.Mode = reader.TokenType == JsonTokenType.Null 
+              grid.Grid.Mode = reader.TokenType == JsonTokenType.Null 
                 ? GridProcessingMode.Automatic 
                 : (GridProcessingMode)reader.GetInt32();
               break;
 
             case "footerpartialviewname":
-              converter.Grid.FooterPartialViewName = reader.GetString()!;
+              grid.Grid.FooterPartialViewName = reader.GetString()!;
               break;
 
             case "headerpartialviewname":
-              converter.Grid.HeaderPartialViewName = reader.GetString()!;
+              grid.Grid.HeaderPartialViewName = reader.GetString()!;
               break;
 
             case "attributes":
@@ -167,7 +167,7 @@ namespace Tallabex.Grid.Json
               if(DictionaryStringObjectJsonConverter.ExtractValue(ref reader, options) is Dictionary<string, object> attributes)
               {
                 foreach (var item in attributes)
-                  converter.Grid.Attributes[item.Key] = item.Value;
+                  grid.Grid.Attributes[item.Key] = item.Value;
               }
               break;
 
@@ -176,10 +176,10 @@ namespace Tallabex.Grid.Json
               {
                 // An existing pager is reused, so values it already holds survive unless the JSON
                 // sets them.
-                if(converter.Grid.Pager == null)
-                  converter.Grid.Pager = new GridPager<T>(converter.Grid);
+                if(grid.Grid.Pager == null)
+                  grid.Grid.Pager = new GridPager<T>(grid.Grid);
 
-                ReadPager(ref reader, converter.Grid.Pager, options);
+                ReadPager(ref reader, grid.Grid.Pager, options);
               }
               break;
 
@@ -197,7 +197,7 @@ namespace Tallabex.Grid.Json
           }
         }
 
-        return converter;
+        return grid;
       }
 
       /// <summary>
