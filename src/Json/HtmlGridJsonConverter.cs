@@ -79,8 +79,8 @@ namespace Tallabex.Grid.Json
                         grid.Grid.EmptyText = reader.GetString();
                         break;
                     case "filtermode":
-                        // A null filter mode is read as the enum member with value 1, not as 0.
-                        grid.Grid.FilterMode = (GridFilterMode)(reader.TokenType == JsonTokenType.Null ? 1 : reader.GetInt32());
+                        // A null filter mode is read as Excel.
+                        grid.Grid.FilterMode = reader.TokenType == JsonTokenType.Null ? GridFilterMode.Excel : (GridFilterMode)reader.GetInt32();
                         break;
                     case "url":
                         grid.Grid.Url = reader.GetString();
@@ -101,8 +101,8 @@ namespace Tallabex.Grid.Json
                         ReadRows(ref reader, grid, source, options);
                         break;
                     case "mode":
-                        // A null mode becomes the zero member of GridProcessingMode.
-                        grid.Grid.Mode = reader.TokenType == JsonTokenType.Null ? 0 : (GridProcessingMode)reader.GetInt32();
+                        // A null mode becomes Automatic.
+                        grid.Grid.Mode = reader.TokenType == JsonTokenType.Null ? GridProcessingMode.Automatic : (GridProcessingMode)reader.GetInt32();
                         break;
                     case "footerpartialviewname":
                         grid.Grid.FooterPartialViewName = reader.GetString();
