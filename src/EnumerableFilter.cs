@@ -32,7 +32,7 @@ namespace Tallabex.Grid
             {
                 var entryX = Expression.Parameter(filterable, "x");
                 // The condition is built against the element parameter x, e.g. x == value.
-                var filter = Filter.Apply(Expression.Lambda(entryX, entryX).Body);
+                var filter = Filter.Apply(entryX);
                 if (filter != default)
                 {
                     // Picks the Any overload that takes a predicate, giving items.Any(x =>

@@ -450,11 +450,9 @@ namespace Tallabex.Grid.Json
               break;
 
             case "isenabled":
-              var value = null as bool?;
-              if(reader.TokenType != JsonTokenType.Null)
-                value = reader.GetBoolean();
-
-              column.Filter!.IsEnabled = value;
+              column.Filter!.IsEnabled = reader.TokenType == JsonTokenType.Null
+                ? null
+                : reader.GetBoolean();
               break;
 
             case "defaultmethod":
